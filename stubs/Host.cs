@@ -38,7 +38,7 @@ namespace StandIn
             UnityEngine.Random.InitState(seed);
         }
 
-        internal static void Fail(Exception e)
+        public static void Fail(Exception e)
         {
             errors.Add(e);
             Debug.LogError(e);
