@@ -83,7 +83,8 @@ public class Scene
         s.root.SetActive(false);
 
         Make<Camera>("Main Camera", s.root);
-        GameManager gameManager = Make<GameManager>("GameManager", s.root);
+        // No game is running until Play starts one, so the moves wait.
+        Make<GameManager>("GameManager", s.root).gameState = GameplayState.Paused;
 
         // UI
         UI_Manager ui = Make<UI_Manager>("UI_Manager", s.root);

@@ -77,7 +77,7 @@ namespace StandIn
 
         public static void RunSeconds(float seconds)
         {
-            for (float t = 0f; t < seconds; t += frameTime)
+            for (int frames = (int)Math.Round(seconds / frameTime); frames > 0; frames--)
                 Frame();
         }
 
