@@ -192,7 +192,7 @@ public class Session
     private string Tilt()
     {
         Vector2 cell = GamePlayZen.Instance.gridManager.GetCellSize();
-        return "tilt:" + string.Concat(scene.gameField.GetComponentsInChildren<Tile>().OrderBy(t => t.indRow * 5 + t.indCol).Select(t =>
+        return "tilt (each tile's offset from its cell):" + string.Concat(scene.gameField.GetComponentsInChildren<Tile>().OrderBy(t => t.indRow * 5 + t.indCol).Select(t =>
         {
             Vector2 offset = t.GetComponent<RectTransform>().anchoredPosition - new Vector2(cell.x * (0.5f + t.indCol), -cell.y * (0.5f + t.indRow));
             return " " + Cell(t.GetComplexType(), t.GetPrimaryType(), t.GetSecondaryType()) + "@" + t.indRow + "," + t.indCol + offset;

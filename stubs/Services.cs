@@ -44,10 +44,12 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() => loaded;
 
+        /// <summary>An interstitial shows once; the next one is loaded anew.</summary>
         public void Show()
         {
             StandIn.Services.asked.Add(loaded ? "interstitial show" : "interstitial show (not loaded)");
             UnityEngine.Debug.Log("Interstitial ad shown.");
+            loaded = false;
         }
     }
 }
