@@ -82,18 +82,20 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Runs frames until no coroutine is left, or for at most maxSeconds of game time while
-        /// some coroutine waits on something other than a download; a download is waited for.
+        /// Runs one frame, then frames until no coroutine is left, or for at most maxSeconds of game
+        /// time while some coroutine waits on something other than a download; a download is
+        /// waited for.
         /// </summary>
         public static void RunUntilIdle(float maxSeconds = 10f)
         {
             float end = Time.time + maxSeconds;
-            while (Busy && (Time.time < end || Downloading))
+            do
             {
                 if (Downloading)
                     Thread.Sleep(1);
                 Frame();
             }
+            while (Busy && (Time.time < end || Downloading));
         }
 
         public static void PressKey(KeyCode key)

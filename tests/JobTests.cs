@@ -255,8 +255,8 @@ public class JobTests
         g.Run("timer 10");
         g.Run("wait 2.5");
         Assert.Contains("timer: 7\n", g.session.Screen());
-        g.Run("wait 3");
-        Assert.Contains("timer: 4.5\n", g.session.Screen());
+        g.Run("wait 3.15");
+        Assert.Contains("timer: 4.3\n", g.session.Screen());
         Assert.False(g.session.scene.timer.GetExpiredStatus());
         g.Run("wait 5");
 
