@@ -197,17 +197,21 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Runs its routine to the next yield: null waits a frame, WaitForSeconds the game time, and a
+    /// WWW its download.
+    /// </summary>
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
         internal bool done;
-        private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        private readonly IEnumerator routine;
         private Func<bool> ready;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            stack.Push(routine);
+            this.routine = routine;
         }
 
         internal bool Ready => !done && ready();
@@ -218,33 +222,21 @@ namespace UnityEngine
         {
             try
             {
-                while (!done)
+                if (!routine.MoveNext())
                 {
-                    if (!stack.Peek().MoveNext())
-                    {
-                        stack.Pop();
-                        done = stack.Count == 0;
-                        continue;
-                    }
-                    object y = stack.Peek().Current;
-                    if (y is IEnumerator nested)
-                    {
-                        stack.Push(nested);
-                        continue;
-                    }
-                    WaitsOnDownload = y is WWW;
-                    int frame = Time.frameCount;
-                    float until = Time.time + (y is WaitForSeconds w ? w.seconds : 0f);
-                    if (y is WaitForSeconds)
-                        ready = () => Time.time >= until;
-                    else if (y is WWW www)
-                        ready = () => www.isDone;
-                    else if (y is Coroutine other)
-                        ready = () => other.done;
-                    else
-                        ready = () => Time.frameCount > frame;
+                    done = true;
                     return;
                 }
+                object y = routine.Current;
+                WaitsOnDownload = y is WWW;
+                int frame = Time.frameCount;
+                float until = Time.time + (y is WaitForSeconds w ? w.seconds : 0f);
+                if (y is WaitForSeconds)
+                    ready = () => Time.time >= until;
+                else if (y is WWW www)
+                    ready = () => www.isDone;
+                else
+                    ready = () => Time.frameCount > frame;
             }
             catch (Exception e)
             {
@@ -262,13 +254,6 @@ namespace UnityEngine
         public Quaternion localRotation;
 
         public Transform parent => parentTransform;
-
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
 
         public void SetParent(Transform newParent)
         {

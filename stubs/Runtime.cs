@@ -24,14 +24,13 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; internal set; } = 1080;
-        public static int height { get; internal set; } = 1920;
+        public static int width => 1080;
+        public static int height => 1920;
         public static int sleepTimeout { get; set; }
     }
 
     public enum KeyCode
     {
-        None,
         Escape,
         UpArrow,
         DownArrow,
@@ -43,7 +42,6 @@ namespace UnityEngine
     {
         Began,
         Moved,
-        Stationary,
         Ended,
         Canceled
     }
@@ -135,7 +133,6 @@ namespace UnityEngine
     public enum RuntimePlatform
     {
         LinuxPlayer,
-        Android,
         IPhonePlayer
     }
 
