@@ -80,7 +80,7 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return transform.GetComponentsInChildren<T>(includeInactive);
+            return transform.ChildComponents<T>(includeInactive);
         }
 
         internal void Destroy()
@@ -107,12 +107,12 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return transform.GetComponentsInChildren<T>(false).FirstOrDefault();
+            return transform.ChildComponents<T>(false).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
-            return transform.GetComponentsInChildren<T>(includeInactive);
+            return transform.ChildComponents<T>(includeInactive);
         }
     }
 
@@ -290,7 +290,7 @@ namespace UnityEngine
             return children.ToList().GetEnumerator();
         }
 
-        internal T[] GetComponentsInChildren<T>(bool includeInactive)
+        internal T[] ChildComponents<T>(bool includeInactive)
         {
             List<T> found = new List<T>();
             Collect(found, includeInactive);
