@@ -75,13 +75,15 @@ public class Session
     {
         string arg = words.Length == 2 ? words[1] : null;
         float[] n;
+        if (words.Length != 1 && new[] { "up", "down", "left", "right", "esc", "release", "play", "pause", "resume", "double", "delete" }.Contains(words[0]))
+            return false;
         switch (words[0])
         {
-            case "up": Host.PressKey(KeyCode.UpArrow); return words.Length == 1;
-            case "down": Host.PressKey(KeyCode.DownArrow); return words.Length == 1;
-            case "left": Host.PressKey(KeyCode.LeftArrow); return words.Length == 1;
-            case "right": Host.PressKey(KeyCode.RightArrow); return words.Length == 1;
-            case "esc": Host.PressKey(KeyCode.Escape); return words.Length == 1;
+            case "up": Host.PressKey(KeyCode.UpArrow); return true;
+            case "down": Host.PressKey(KeyCode.DownArrow); return true;
+            case "left": Host.PressKey(KeyCode.LeftArrow); return true;
+            case "right": Host.PressKey(KeyCode.RightArrow); return true;
+            case "esc": Host.PressKey(KeyCode.Escape); return true;
             case "swipe":
             case "drag":
                 if (!Numbers(words, 4, out n))
@@ -133,10 +135,10 @@ public class Session
                 return true;
             case "double":
                 Host.Click(scene.buttonDoubleCoins);
-                return words.Length == 1;
+                return true;
             case "delete":
                 GameManager.Instance.DeleteProgress();
-                return words.Length == 1;
+                return true;
             case "ui":
                 if (arg == null || !Enum.GetNames(typeof(UI_State)).Contains(arg))
                     return false;

@@ -126,15 +126,16 @@ namespace UnityEngine
         internal bool awoken;
         internal bool started;
 
+        private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>The lifecycle method of that name, looked up once a type.</summary>
         private MethodInfo Method(string methodName)
         {
-            for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-            {
-                MethodInfo m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-                if (m != null)
-                    return m;
-            }
-            return null;
+            if (methods.TryGetValue((GetType(), methodName), out MethodInfo found))
+                return found;
+            for (Type t = GetType(); t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
+                found = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            return methods[(GetType(), methodName)] = found;
         }
 
         internal void Call(string methodName)
