@@ -1114,6 +1114,8 @@ public class GamePlayZen : MonoBehaviour
             T.SetParamsSet(rndParamsSet);
             T.appearFlag = true;
             T.isSmall = tempIsSmall;
+            // A small preview was saved when only one tile spawns on the next move.
+            if (tempIsSmall) spawnSecondTile = false;
         }
 
         //loading game tiles
@@ -1833,7 +1835,7 @@ public class GamePlayZen : MonoBehaviour
                     GameManager.Instance.ChangeState(GameplayState.WaitingForBonusUsed);                    
                     bonusTargetingComplete = false;
                     AudioManager.Instance.PlaySound("SkillActivation");
-                    StartCoroutine(RemoveBonusCoroutine());                 
+                    StartCoroutine("RemoveBonusCoroutine");                 
                 }
                 else
                 {
@@ -1889,8 +1891,8 @@ public class GamePlayZen : MonoBehaviour
             yield return null;
         }
 
-        // If the state changed while waiting (cancel or pause), the removal is skipped, but the
-        // game is still saved.
+        // A cancel or pause stops this coroutine through CancelRemoveBonus; a tile is removed only
+        // while the state is still WaitingForBonusUsed.
         if (GameManager.Instance.GetCurrentGameState() == GameplayState.WaitingForBonusUsed)
         {
             foreach (Tile T in tilesOnGameFieldBefore)

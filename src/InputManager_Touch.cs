@@ -85,11 +85,12 @@ public class InputManager_Touch : MonoBehaviour
                             currentTiltDirection = MoveDirection.EMPTY;
                             tiltDirectionConfirmed = false;
                             GameManager.Instance.TiltCancel();
+                            break;
                         }
                         
 
 
-                        // Every Began arms a new swipe and returns the tilt to neutral.
+                        // A Began inside the field arms a new swipe and returns the tilt to neutral.
                         isSwipe = true;
                         currentTiltDirection = MoveDirection.EMPTY;
                         GameManager.Instance.TiltReset();
@@ -229,8 +230,10 @@ public class InputManager_Touch : MonoBehaviour
                                 {
                                     // Crossing the threshold confirms the axis. If the dominant
                                     // direction now differs from the recorded one, the swipe is
-                                    // dropped until the next touch.
+                                    // dropped until the next touch. A flick that crosses it on its
+                                    // first move has no recorded direction yet and takes its own.
                                     tiltDirectionConfirmed = true;
+                                    if (currentTiltDirection == MoveDirection.EMPTY) currentTiltDirection = swipeMoveDir;
                                     if (swipeMoveDir != currentTiltDirection)
                                     {
 

@@ -41,9 +41,8 @@ public class Timer : MonoBehaviour
     public void AddTime(int addSec)
     {
         remainingTime += addSec;
-        // The tick target steps one second earlier whether time is added or removed, so adding
-        // time does not move it later.
-        nextTickTime = Mathf.Round(nextTickTime - 1) + tickPerfectTuneDeltaTime;
+        // The tick target moves by the same seconds as the remaining time.
+        nextTickTime = Mathf.Round(nextTickTime + addSec) + tickPerfectTuneDeltaTime;
     }
 
     public void RemoveTime(int removeSec)
@@ -55,7 +54,7 @@ public class Timer : MonoBehaviour
             remainingTime = 0;
         }
 
-        nextTickTime = Mathf.Round(nextTickTime - 1) + tickPerfectTuneDeltaTime;
+        nextTickTime = Mathf.Round(nextTickTime - removeSec) + tickPerfectTuneDeltaTime;
     }
 
     public void StartCountdown()

@@ -163,18 +163,23 @@ namespace UnityEngine
             Call("Awake");
         }
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
+
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Method(methodName).Invoke(this, null), methodName);
+
+        private Coroutine StartCoroutine(IEnumerator routine, string methodName)
         {
-            Coroutine c = new Coroutine(this, routine);
+            Coroutine c = new Coroutine(this, routine) { methodName = methodName };
             StandIn.Host.coroutines.Add(c);
             c.Step();
             return c;
         }
 
-        // Unity stops here only the coroutines that were started with StartCoroutine(string); the
-        // game starts every coroutine from an IEnumerator, so those keep running.
+        /// <summary>Stops the coroutines started with StartCoroutine(methodName); others keep running.</summary>
         public void StopCoroutine(string methodName)
         {
+            foreach (Coroutine c in StandIn.Host.coroutines.Where(c => c.owner == this && c.methodName == methodName))
+                c.done = true;
         }
 
         public void StopAllCoroutines()
@@ -205,6 +210,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
+        internal string methodName;
         internal bool done;
         private readonly IEnumerator routine;
         private Func<bool> ready;

@@ -29,27 +29,36 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd
     {
         private readonly string adUnitId;
-        private bool loaded;
+        private bool requested;
+        private int requestFrame;
 
         public InterstitialAd(string adUnitId)
         {
             this.adUnitId = adUnitId;
         }
 
+        /// <summary>The ad comes over the network: it is loaded from the next frame on.</summary>
         public void LoadAd(AdRequest request)
         {
-            loaded = true;
+            requested = true;
+            requestFrame = UnityEngine.Time.frameCount;
             StandIn.Services.asked.Add("interstitial load " + adUnitId);
         }
 
-        public bool IsLoaded() => loaded;
+        public bool IsLoaded() => requested && UnityEngine.Time.frameCount > requestFrame;
 
         /// <summary>An interstitial shows once; the next one is loaded anew.</summary>
         public void Show()
         {
-            StandIn.Services.asked.Add(loaded ? "interstitial show" : "interstitial show (not loaded)");
-            UnityEngine.Debug.Log("Interstitial ad shown.");
-            loaded = false;
+            StandIn.Services.asked.Add(IsLoaded() ? "interstitial show" : "interstitial show (not loaded)");
+            if (IsLoaded())
+                UnityEngine.Debug.Log("Interstitial ad shown.");
+            requested = false;
+        }
+
+        public void Destroy()
+        {
+            requested = false;
         }
     }
 }

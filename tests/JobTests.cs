@@ -66,6 +66,10 @@ public class JobTests
         g.Run("swipe 540 960 540 700");
         Assert.Equal(2, GameManager.Instance.GetMovesCount());
         Assert.Equal(new[] { ".", ".", ".", "B", "H" }, g.Rows().Select(r => r.Split(' ')[4]));
+
+        // A flick whose first step already passes the threshold moves too.
+        g.Run("swipe 540 1400 540 400");
+        Assert.Equal(3, GameManager.Instance.GetMovesCount());
     }
 
     [Fact]
@@ -100,6 +104,11 @@ public class JobTests
         g.Run("play");
 
         Assert.Equal(before, g.session.Screen().Split("controller:")[0]);
+
+        // A small second preview was saved for a move that spawns one tile.
+        using GameFixture one = new GameFixture().Resume(TwoTiles, next: "SH00SH01");
+        one.Run("right");
+        Assert.Equal(1, one.Count("H"));
     }
 
     [Fact]
@@ -132,6 +141,14 @@ public class JobTests
         g.Run("play");
         g.Run("button HOME");
         Assert.Contains("interstitial show", Services.asked);
+
+        // The next one was loaded when the first showed, and shows three games later.
+        for (int game = 0; game < 3; game++)
+        {
+            g.Run("play");
+            g.Run("button HOME");
+        }
+        Assert.Equal(2, Services.asked.Count(a => a == "interstitial show"));
     }
 
     [Fact]
@@ -263,6 +280,17 @@ public class JobTests
         Assert.Contains("timer: 0.0\n", g.session.Screen());
         Assert.True(g.session.scene.timer.GetExpiredStatus());
         Assert.Equal(10, g.session.scene.timer.timerAnim.told.Count(t => t == "Tick"));
+
+        // Added or removed seconds move the next tick with them: one tick a second.
+        Timer timer = g.session.scene.timer;
+        g.Run("timer 10");
+        g.Run("wait 0.5");
+        timer.AddTime(5);
+        g.Run("wait 1");
+        Assert.Equal(11, timer.timerAnim.told.Count(t => t == "Tick"));
+        timer.RemoveTime(10);
+        g.Run("wait 1");
+        Assert.Equal(12, timer.timerAnim.told.Count(t => t == "Tick"));
     }
 
     [Fact]

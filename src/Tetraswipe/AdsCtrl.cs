@@ -29,14 +29,17 @@ namespace Tetraswipe
 		/// InitAdmob must run first, or interstitial is still null here.
 		/// </summary>
 		public void AdmobShowinterstitial(){
+			// An interstitial shows once, so the next one is loaded as soon as this one is shown.
+			// One that has not loaded yet is requested again and shows at a later call.
 			if (this.interstitial.IsLoaded()) {
 				this.interstitial.Show();
+				InterstitialRequest ();
 			} else {
 				InterstitialRequest ();
-				this.interstitial.Show ();
 			}
 		}
 		private void InterstitialRequest(){
+			if (this.interstitial != null) this.interstitial.Destroy();
 			this.interstitial = new InterstitialAd(this.idInter);
 			this.requestInter = new AdRequest.Builder().Build();
 			this.interstitial.LoadAd(this.requestInter);
