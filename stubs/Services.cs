@@ -50,8 +50,9 @@ namespace GoogleMobileAds.Api
         /// <summary>An interstitial shows once; the next one is loaded anew.</summary>
         public void Show()
         {
-            StandIn.Services.asked.Add(IsLoaded() ? "interstitial show" : "interstitial show (not loaded)");
-            if (IsLoaded())
+            bool loaded = IsLoaded();
+            StandIn.Services.asked.Add(loaded ? "interstitial show" : "interstitial show (not loaded)");
+            if (loaded)
                 UnityEngine.Debug.Log("Interstitial ad shown.");
             requested = false;
         }

@@ -269,20 +269,20 @@ public class JobTests
     public void TheTimerCountsDownInTenthsNearTheEndAndExpires()
     {
         using GameFixture g = new GameFixture().Start();
+        Timer timer = g.session.scene.timer;
         g.Run("timer 10");
         g.Run("wait 2.5");
         Assert.Contains("timer: 7\n", g.session.Screen());
         g.Run("wait 3.15");
         Assert.Contains("timer: 4.3\n", g.session.Screen());
-        Assert.False(g.session.scene.timer.GetExpiredStatus());
+        Assert.False(timer.GetExpiredStatus());
         g.Run("wait 5");
 
         Assert.Contains("timer: 0.0\n", g.session.Screen());
-        Assert.True(g.session.scene.timer.GetExpiredStatus());
-        Assert.Equal(10, g.session.scene.timer.timerAnim.told.Count(t => t == "Tick"));
+        Assert.True(timer.GetExpiredStatus());
+        Assert.Equal(10, timer.timerAnim.told.Count(t => t == "Tick"));
 
         // Added or removed seconds move the next tick with them: one tick a second.
-        Timer timer = g.session.scene.timer;
         g.Run("timer 10");
         g.Run("wait 0.5");
         timer.AddTime(5);

@@ -29,14 +29,12 @@ namespace Tetraswipe
 		/// InitAdmob must run first, or interstitial is still null here.
 		/// </summary>
 		public void AdmobShowinterstitial(){
-			// An interstitial shows once, so the next one is loaded as soon as this one is shown.
-			// One that has not loaded yet is requested again and shows at a later call.
+			// An interstitial shows once, so the next one is requested after every call. One that
+			// has not loaded yet is not shown, and the new request is shown at a later call.
 			if (this.interstitial.IsLoaded()) {
 				this.interstitial.Show();
-				InterstitialRequest ();
-			} else {
-				InterstitialRequest ();
 			}
+			InterstitialRequest ();
 		}
 		private void InterstitialRequest(){
 			if (this.interstitial != null) this.interstitial.Destroy();
