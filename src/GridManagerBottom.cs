@@ -89,8 +89,7 @@ public class GridManagerBottom : MonoBehaviour
     /// </summary>
     public TileBottom GetTileBottomByIndex(int indRow, int indCol)
     {
-        var ti = tileRects[indRow, indCol].GetComponent<TileBottom>();
-        return ti;
+        return tileRects[indRow, indCol].GetComponent<TileBottom>();
     }
 
     public void UpdateGrid()

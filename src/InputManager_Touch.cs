@@ -114,21 +114,19 @@ public class InputManager_Touch : MonoBehaviour
                             {
 
 
-                                Vector2 swipeVectorNorm = (touch.position - fingerStartPos);
-                                Vector2 swipeVectorCorrected = Vector2.zero;
+                                Vector2 swipeVector = (touch.position - fingerStartPos);
+                                Vector2 deltaSwipe = Vector2.zero;
 
                                 // The dominant axis wins. On a tie the vertical branch is taken,
                                 // and Mathf.Sign(0) is 1, so a zero offset counts as UP.
-                                if (Mathf.Abs(swipeVectorNorm.x) > Mathf.Abs(swipeVectorNorm.y))
+                                if (Mathf.Abs(swipeVector.x) > Mathf.Abs(swipeVector.y))
                                 {
-                                    swipeVectorCorrected = Vector2.right * Mathf.Sign(swipeVectorNorm.x);
+                                    deltaSwipe = Vector2.right * Mathf.Sign(swipeVector.x);
                                 }
                                 else
                                 {
-                                    swipeVectorCorrected = Vector2.up * Mathf.Sign(swipeVectorNorm.y);
+                                    deltaSwipe = Vector2.up * Mathf.Sign(swipeVector.y);
                                 }
-
-                                Vector2 deltaSwipe = swipeVectorCorrected;                                                      //normalized
 
                                 // deltaSwipe is a unit vector on one axis, so exactly one of the
                                 // two blocks below sets swipeMoveDir.
@@ -205,13 +203,13 @@ public class InputManager_Touch : MonoBehaviour
                                             // If the finger sits exactly on the other axis, the
                                             // normalized vector is zero and the tilt drops to
                                             // zero.
-                                            GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (new Vector2(0, swipeVectorNorm.y).normalized));
+                                            GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (new Vector2(0, swipeVector.y).normalized));
 
                                         }
                                         else
                                         {
 
-                                            GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (new Vector2(swipeVectorNorm.x, 0).normalized));
+                                            GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (new Vector2(swipeVector.x, 0).normalized));
                                         }
                                     }
                                     else
@@ -223,7 +221,7 @@ public class InputManager_Touch : MonoBehaviour
                                         currentTiltDirection = swipeMoveDir;
                                         float swipePercent = Mathf.Clamp01(swipeDist / maxTiltDist);
 
-                                        GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (swipeVectorNorm.normalized));
+                                        GameManager.Instance.MakeATilt(this.maxTiltToCellSize * swipePercent * (swipeVector.normalized));
                                     }
                                 }
                                 else
@@ -302,23 +300,21 @@ public class InputManager_Touch : MonoBehaviour
                         {
                             currentTiltDirection = MoveDirection.EMPTY;
 
-                            Vector2 swipeVectorNorm = (touch.position - fingerStartPos);
-                            Vector2 swipeVectorCorrected = Vector2.zero;
+                            Vector2 swipeVector = (touch.position - fingerStartPos);
+                            Vector2 deltaSwipe = Vector2.zero;
 
 
 
                             // This is the same dominant-axis rule as during the drag, so the move
                             // matches the tilt direction shown.
-                            if (Mathf.Abs(swipeVectorNorm.x) > Mathf.Abs(swipeVectorNorm.y))
+                            if (Mathf.Abs(swipeVector.x) > Mathf.Abs(swipeVector.y))
                             {
-                                swipeVectorCorrected = Vector2.right * Mathf.Sign(swipeVectorNorm.x);
+                                deltaSwipe = Vector2.right * Mathf.Sign(swipeVector.x);
                             }
                             else
                             {
-                                swipeVectorCorrected = Vector2.up * Mathf.Sign(swipeVectorNorm.y);
+                                deltaSwipe = Vector2.up * Mathf.Sign(swipeVector.y);
                             }
-
-                            Vector2 deltaSwipe = swipeVectorCorrected;                                                      //normalized
 
 
                             // Because deltaSwipe lies on one axis, each accepted release calls

@@ -88,8 +88,7 @@ public class NextGridManagerBottom : MonoBehaviour
     /// </summary>
     public TileNextBottom GetTileBottomByIndex(int indRow, int indCol)
     {
-        var ti = tileRects[indRow, indCol].GetComponent<TileNextBottom>();
-        return ti;
+        return tileRects[indRow, indCol].GetComponent<TileNextBottom>();
     }
 
     public void UpdateGrid()
