@@ -95,14 +95,14 @@ public class TileGroup
     /// </summary>
     public void DetectAnchorTile()
     {
-        List<TileSortableObject> eList = new List<TileSortableObject>();
+        List<TileSortableObject> sortableTiles = new List<TileSortableObject>();
 
         for(int i = 0; i < tiles.Count; i++)
         {
             TileSortableObject newSortableTile = new TileSortableObject();
             newSortableTile.tile = tiles[i];
             newSortableTile.neighboursCount = FindNeighboursCount(tiles[i]);
-            eList.Add(newSortableTile);
+            sortableTiles.Add(newSortableTile);
         }
 
         Comparison<TileSortableObject> groupComparator = delegate (TileSortableObject a, TileSortableObject b)
@@ -110,10 +110,10 @@ public class TileGroup
             return a.neighboursCount.CompareTo(b.neighboursCount);
         };
 
-        eList.Sort(groupComparator);
-        eList.Reverse();
+        sortableTiles.Sort(groupComparator);
+        sortableTiles.Reverse();
 
-        anchorTile = eList[0].tile;
+        anchorTile = sortableTiles[0].tile;
     }
 
     /// <summary>
