@@ -3,7 +3,7 @@ using StandIn;
 using Tetraswipe;
 using Xunit;
 
-/// <summary>The rules the jobs rest on, played out on saved boards.</summary>
+/// <summary>The rules the features rest on, played out on saved boards.</summary>
 public class RuleTests
 {
     private static string[] Board(string rows)

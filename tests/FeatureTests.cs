@@ -9,8 +9,8 @@ using Tetraswipe;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job, through the start program's scene and commands.</summary>
-public class JobTests
+/// <summary>One test for each feature, played through the start program's scene and commands.</summary>
+public class FeatureTests
 {
     private static readonly string[] TwoTiles = { "A . . . B", ". . . . .", ". . . . .", ". . . . .", ". . . . ." };
 
