@@ -107,17 +107,17 @@ public class GamePlayZen : MonoBehaviour
     {
         allTiles = new Tile[5, 5];
         
-        Tile[] temp = gameField.GetComponentsInChildren<Tile>(true);
+        Tile[] childTiles = gameField.GetComponentsInChildren<Tile>(true);
 
-        foreach (Tile T in temp)
+        foreach (Tile T in childTiles)
         {
             T.transform.SetParent(tilesPool.transform);
         }
 
 
-        TileNext[] temp2 = nextField.GetComponentsInChildren<TileNext>(true);
+        TileNext[] childNextTiles = nextField.GetComponentsInChildren<TileNext>(true);
 
-        foreach (TileNext T in temp2)
+        foreach (TileNext T in childNextTiles)
         {
             T.SetEmpty();
         }
@@ -133,11 +133,9 @@ public class GamePlayZen : MonoBehaviour
     /// </summary>
     private void RemoveDestroyedTiles()
     {
-        Tile[] temp = gameField.GetComponentsInChildren<Tile>();
+        Tile[] childTiles = gameField.GetComponentsInChildren<Tile>();
 
-        int counter_temp = 0;
-
-        foreach(Tile T in temp)
+        foreach(Tile T in childTiles)
         {
             if (T.destroyFlag == true)
             {
@@ -161,8 +159,6 @@ public class GamePlayZen : MonoBehaviour
                         T.anchorTile = false;
                     }
                 }
-
-                counter_temp++;
             }
         }
 
@@ -237,7 +233,7 @@ public class GamePlayZen : MonoBehaviour
         nextTilesList.Clear();
 
 
-        List<TileNext> nextTilesListTemp2 = new List<TileNext>();
+        List<TileNext> emptyNextTiles = new List<TileNext>();
 
         foreach (TileNext T in nextTilesListTemp)
         {
@@ -247,11 +243,11 @@ public class GamePlayZen : MonoBehaviour
             }
             else
             {
-                nextTilesListTemp2.Add(T);
+                emptyNextTiles.Add(T);
             }             
         }
         
-        foreach(TileNext T in nextTilesListTemp2)
+        foreach(TileNext T in emptyNextTiles)
         {
             nextTilesList.Add(T);
         }
@@ -357,14 +353,14 @@ public class GamePlayZen : MonoBehaviour
 
                             if (chainCurrent.Count >= 4)
                             {                         
-                                TileGroup temp = new TileGroup();
+                                TileGroup tileGroup = new TileGroup();
 
                                 foreach (Tile T in chainCurrent)
                                 {
-                                    temp.AddTile(T);
+                                    tileGroup.AddTile(T);
                                 }
 
-                                TileGroupComparator.Instance.AddGroup(temp);
+                                TileGroupComparator.Instance.AddGroup(tileGroup);
 
                                 destroyAnimationComplete = false;
                                 matchAnimationComplete = false;
