@@ -317,21 +317,21 @@ public class UI_Manager : MonoBehaviour {
     /// </summary>
     private void TurnUIOnOff(List<GameObject> allUI, List<GameObject> activeUI)
     {
-        foreach (GameObject button in allUI)
+        foreach (GameObject screen in allUI)
         {
-            bool shouldBeOn = activeUI.Contains(button);
+            bool shouldBeOn = activeUI.Contains(screen);
 
             // This must be read before SetActive changes it. An object under an inactive parent
             // counts as hidden and animates when shown.
-            bool shouldDoAnimation = (shouldBeOn == true && button.activeInHierarchy == false);
+            bool shouldDoAnimation = (shouldBeOn == true && screen.activeInHierarchy == false);
 
             // Actually show/hide the UI.
-            button.SetActive(shouldBeOn);
+            screen.SetActive(shouldBeOn);
 
             // Trigger animation by going to "Start".
             if (shouldDoAnimation)
             {
-                Animator anim = button.GetComponent<Animator>();
+                Animator anim = screen.GetComponent<Animator>();
                 if (anim != null)
                     anim.SetTrigger("Reset");
             }
